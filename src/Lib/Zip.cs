@@ -1,0 +1,65 @@
+using System;
+using System.Linq;
+using Ionic.Zip;
+using System.Windows.Forms;
+using System.IO;
+
+namespace Lib
+{
+    public class Zip
+    {
+        /// <summary>
+        /// Writes the archive beside the source as FilePath + ".zip", with the file stored at the
+        /// archive root. An existing archive at that path is written over by Save.
+        /// </summary>
+        public static void ZipFile(string FilePath, bool ReplaceTheFile)
+        {
+            using (Ionic.Zip.ZipFile zip = new Ionic.Zip.ZipFile())
+            {
+                FileInfo fi = new FileInfo(FilePath);
+                zip.AddFile(FilePath, "");
+                zip.Save(FilePath + ".zip");
+            }
+        }
+
+        /// <summary>
+        /// Returns FilePath unchanged when it is not a zip archive. Returns an empty string when
+        /// the archive has no entries or space runs short. Otherwise it returns FilePath with
+        /// ".zip" removed.
+        /// </summary>
+        public static string ExtrctFile(string FilePath, string desPath, bool ReplaceTheFile)
+        {
+            if (!Ionic.Zip.ZipFile.IsZipFile(FilePath))
+                return FilePath;
+            using (Ionic.Zip.ZipFile zip = Ionic.Zip.ZipFile.Read(FilePath))
+            {
+                FileInfo fi = new FileInfo(FilePath);
+                if (zip.Entries.Count > 0)
+                {
+                    // Free space is measured on the root drive of the archive's own path, and it
+                    // is compared only with the uncompressed size of the first entry.
+                    DriveInfo di = new DriveInfo(fi.Directory.Root.Name);
+                    if (di.AvailableFreeSpace < zip.Entries.Cast<ZipEntry>().First().UncompressedSize)
+                    {
+                        MessageBox.Show("فضای مورد نیاز برای باز کردن فایل zip شده در پارتیشن  " + fi.Directory.Root.Name.TrimEnd('\\') + "  وجود ندارد.", "اخطار", MessageBoxButtons.OK, MessageBoxIcon.Error, MessageBoxDefaultButton.Button1 , MessageBoxOptions.RtlReading);
+                        return "";
+                    }
+
+                    zip.ExtractAll(desPath, ExtractExistingFileAction.OverwriteSilently);
+                    // Replace removes every ".zip" in the path, not just the extension. For
+                    // example, "a.zip.bak.zip" becomes "a.bak".
+                    return FilePath.Replace(".zip", "");
+                }
+            }
+            return "";
+        }
+        /// <summary>
+        /// Extracts into the directory that contains the archive.
+        /// </summary>
+        public static string ExtrctFile(string FilePath, bool ReplaceTheFile)
+        {
+            FileInfo fi = new FileInfo(FilePath);
+            return Lib.Zip.ExtrctFile(FilePath, fi.Directory.FullName, ReplaceTheFile);
+        }
+    }
+}
