@@ -33,7 +33,10 @@ namespace _Update
             CheckSerial.readGuaranteeDateFromWebpro(Lib.Info.CurrentProgramKey);
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
-            Application.Run(new OnlineUpdate());
+            if (args.Length > 1 && args[1] == "Mgr")
+                Application.Run(new OnlineUpdateMgr());
+            else
+                Application.Run(new OnlineUpdate());
         }
     }
 }
