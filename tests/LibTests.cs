@@ -8,7 +8,7 @@ namespace Tests
     public class ZipTests
     {
         [Fact]
-        public void ZipThenExtractBringsTheFileBackAndLeavesANonZipAlone()
+        public void ZipThenExtractBringsTheFileBackWhereAskedAndLeavesANonZipAlone()
         {
             string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
             string path = Path.Combine(dir, "data.txt");
@@ -20,6 +20,9 @@ namespace Tests
             Assert.Equal(path, Zip.ExtrctFile(path + ".zip", true));
             Assert.Equal("hello", File.ReadAllText(path));
             Assert.Equal(path, Zip.ExtrctFile(path, true));
+            string other = Directory.CreateDirectory(Path.Combine(dir, "other")).FullName;
+            Assert.Equal(Path.Combine(other, "data.txt"), Zip.ExtrctFile(path + ".zip", other, true));
+            Assert.Equal("hello", File.ReadAllText(Path.Combine(other, "data.txt")));
             Directory.Delete(dir, true);
         }
     }

@@ -22,13 +22,6 @@ namespace Tests
             return real;
         }
 
-        static void Press(string xdotoolSearch, string key)
-        {
-            string window = ProgramRun.Tool("timeout", "60 xdotool search --sync " + xdotoolSearch).Split('\n')[0];
-            ProgramRun.Tool("xdotool", "windowfocus --sync " + window);
-            ProgramRun.Tool("xdotool", "key " + key);
-        }
-
         [Fact]
         public void FirstButtonPacksTheDllsThatTheBuiltProgramLacks()
         {
@@ -48,10 +41,10 @@ namespace Tests
             {
                 try
                 {
-                    Press("--name 'XML$'", "space");
-                    Press("--name '^OK$'", "Return");
+                    ProgramRun.Press("--name 'XML$'", "space");
+                    ProgramRun.Press("--name '^OK$'", "Return");
                     ProgramRun.WaitFor(() => File.Exists(html), "_UpdateVersion.html");
-                    Press("--name '^OK$'", "Return");
+                    ProgramRun.Press("--name '^OK$'", "Return");
                 }
                 finally
                 {

@@ -50,13 +50,21 @@ namespace Tests
             }
         }
 
+        /// <summary>Finds a window by its X name, focuses it and presses a key in it.</summary>
+        public static void Press(string xdotoolSearch, string key)
+        {
+            string window = Tool("timeout", "60 xdotool search --sync " + xdotoolSearch).Split('\n')[0];
+            Tool("xdotool", "windowfocus --sync " + window);
+            Tool("xdotool", "key " + key);
+        }
+
         public static void WaitFor(Func<bool> condition, string what)
         {
             var end = DateTime.Now.AddSeconds(60);
             while (!condition())
             {
                 Assert.True(DateTime.Now < end, "timed out waiting for " + what);
-                System.Threading.Thread.Sleep(200);
+                System.Threading.Thread.Sleep(20);
             }
         }
     }

@@ -24,8 +24,8 @@ namespace Lib
 
         /// <summary>
         /// Returns FilePath unchanged when it is not a zip archive. Returns an empty string when
-        /// the archive has no entries or space runs short. Otherwise it returns FilePath with
-        /// ".zip" removed.
+        /// the archive has no entries or space runs short. Otherwise it returns the archive's file
+        /// name with ".zip" removed, in desPath.
         /// </summary>
         public static string ExtrctFile(string FilePath, string desPath, bool ReplaceTheFile)
         {
@@ -36,19 +36,19 @@ namespace Lib
                 FileInfo fi = new FileInfo(FilePath);
                 if (zip.Entries.Count > 0)
                 {
-                    // Free space is measured on the root drive of the archive's own path, and it
-                    // is compared only with the uncompressed size of the first entry.
-                    DriveInfo di = new DriveInfo(fi.Directory.Root.Name);
-                    if (di.AvailableFreeSpace < zip.Entries.Cast<ZipEntry>().First().UncompressedSize)
+                    // Free space is measured on the root drive of desPath, and it is compared with
+                    // the uncompressed size of all the entries.
+                    DriveInfo di = new DriveInfo(new DirectoryInfo(desPath).Root.Name);
+                    if (di.AvailableFreeSpace < zip.Entries.Sum(x => x.UncompressedSize))
                     {
-                        MessageBox.Show("فضای مورد نیاز برای باز کردن فایل zip شده در پارتیشن  " + fi.Directory.Root.Name.TrimEnd('\\') + "  وجود ندارد.", "اخطار", MessageBoxButtons.OK, MessageBoxIcon.Error, MessageBoxDefaultButton.Button1 , MessageBoxOptions.RtlReading);
+                        MessageBox.Show("فضای مورد نیاز برای باز کردن فایل zip شده در پارتیشن  " + di.Name.TrimEnd('\\') + "  وجود ندارد.", "اخطار", MessageBoxButtons.OK, MessageBoxIcon.Error, MessageBoxDefaultButton.Button1 , MessageBoxOptions.RtlReading);
                         return "";
                     }
 
-                    zip.ExtractAll(desPath, ExtractExistingFileAction.OverwriteSilently);
-                    // Replace removes every ".zip" in the path, not just the extension. For
+                    zip.ExtractAll(desPath, ReplaceTheFile ? ExtractExistingFileAction.OverwriteSilently : ExtractExistingFileAction.DoNotOverwrite);
+                    // Replace removes every ".zip" in the file name, not just the extension. For
                     // example, "a.zip.bak.zip" becomes "a.bak".
-                    return FilePath.Replace(".zip", "");
+                    return Path.Combine(desPath, fi.Name.Replace(".zip", ""));
                 }
             }
             return "";

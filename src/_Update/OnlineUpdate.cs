@@ -117,8 +117,8 @@ namespace _Update
             {
                 try
                 {
-                    WebClient wer = new WebClient();
-                    Ver = wer.DownloadString(uri).Trim();
+                    using (WebClient wer = new WebClient())
+                        Ver = wer.DownloadString(uri).Trim();
                 }
                 catch (WebException)
                 {
@@ -153,7 +153,7 @@ namespace _Update
         {
             LastVersion = GetLatestVersion();
             UpdateFileName = GetLatestFileName();
-            if (LastVersion == "")
+            if (string.IsNullOrEmpty(LastVersion))
             {
                 RunAuoUpdate();
             }
@@ -161,7 +161,7 @@ namespace _Update
             {
                 string currentVersion = GetLocalVersion();
                 string autoUpdateVesion = GetLatesUpdateFileVersion();
-                if (currentVersion.CompareTo(LastVersion) >= 0)
+                if (currentVersion != null && new Version(currentVersion) >= new Version(LastVersion))
                 {
                     bool YesDown1 = System.Windows.Forms.DialogResult.Yes == MessageBox.Show(" نرم‌افزار قبلا به روزرسانی شده. آیا مایل به‌روزرسانی مجدد آن هستید؟", "", MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1, MessageBoxOptions.RightAlign);
                     if (!YesDown1)
@@ -195,6 +195,8 @@ namespace _Update
                     }
                 }
                 else MustDownloadFileZip = true;
+                if (MustDownloadFileZip)
+                    download(UpdateAddress + "Files/Files.zip", AutoUpdatePath + @"\Files", "Files.zip");
                 if (YesDown)
                 {
                     string SouFile = FilesUri + AutoUpdateZip; ;
@@ -208,6 +210,7 @@ namespace _Update
         void RunAuoUpdate()
         {
             Lib.Zip.ExtrctFile(AutoUpdatePath + @"\Files\Files.zip", true);
+            Directory.CreateDirectory(AutoUpdatePath + @"\Files");
             string[] fs = Directory.GetFiles(AutoUpdatePath + @"\Files");
             foreach (var item in fs)
             {
@@ -244,7 +247,7 @@ namespace _Update
         private bool AskIfDownloadTheLatestVersion(string localVersion, string latestVersion, string LastUpdateVersion, bool shouldAskFirst)
         {
             if (LastUpdateVersion == "") return true;
-            else if (LastUpdateVersion.CompareTo(latestVersion) <= 0) return false;
+            else if (new Version(LastUpdateVersion) >= new Version(latestVersion)) return false;
             if (!shouldAskFirst) return true;
             return (System.Windows.Forms.DialogResult.Yes ==
 MessageBox.Show("نسخه جدید  (" + latestVersion + ") نرم افزار " + Lib.Info.CurrentProgramName + " در دسترس است. آیا مایل به دانلود آن هستید؟",
@@ -402,7 +405,9 @@ MessageBox.Show("نسخه جدید  (" + latestVersion + ") نرم افزار " 
                 WebRequest sizerequest = WebRequest.Create(SouFilePath);
                 sizerequest.Credentials = NC;
                 sizerequest.Method = "SIZE";
-                int size = (int)sizerequest.GetResponse().ContentLength;
+                int size;
+                using (WebResponse sizeresponse = sizerequest.GetResponse())
+                    size = (int)sizeresponse.ContentLength;
                 progressBar1.Invoke(new MethodInvoker(
                     () => progressBar1.Maximum = size));
 
@@ -428,6 +433,8 @@ MessageBox.Show("نسخه جدید  (" + latestVersion + ") نرم افزار " 
             }
             catch (Exception ex)
             {
+                progressBar1.Invoke(new MethodInvoker(
+                    () => progressBar1.Value = 0));
                 MessageBox.Show(ex.Message);
             }
 

@@ -20,10 +20,10 @@ namespace _Update
             var Ex_Folder = @"D:\Teltevel\Project96\Start\bin\Debug\Crypto";
             IEnumerable<String> files =
                         from file in Directory.GetFiles(Sou_Folder)
-                        where Extensions.Contains((Path.GetExtension(file)).ToLower())
+                        where Extensions == "*" + (Path.GetExtension(file)).ToLower()
                         select file;
             IEnumerable<String> ExFs = from file in Directory.GetFiles(Ex_Folder)
-                                       where Extensions.Contains((Path.GetExtension(file)).ToLower())
+                                       where Extensions == "*" + (Path.GetExtension(file)).ToLower()
                                        select new FileInfo(file).Name;
             Dictionary<string, DateTime> Map_list = new Dictionary<string, DateTime>();
             //Create XML File
