@@ -10,7 +10,7 @@ namespace Lib
     {
         /// <summary>
         /// Writes the archive beside the source as FilePath + ".zip", with the file stored at the
-        /// archive root. An existing archive at that path is written over by Save.
+        /// archive root. An existing archive at that path is written over only when ReplaceTheFile is set.
         /// </summary>
         public static void ZipFile(string FilePath, bool ReplaceTheFile)
         {
@@ -18,7 +18,8 @@ namespace Lib
             {
                 FileInfo fi = new FileInfo(FilePath);
                 zip.AddFile(FilePath, "");
-                zip.Save(FilePath + ".zip");
+                if (ReplaceTheFile || !File.Exists(FilePath + ".zip"))
+                    zip.Save(FilePath + ".zip");
             }
         }
 
