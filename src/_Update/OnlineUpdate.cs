@@ -44,10 +44,10 @@ namespace _Update
         public string LastVersion { get; set; }
         public class FileToDownload
         {
-            public FileToDownload(string k, DateTime t)
+            public FileToDownload(string key, DateTime timeCreation)
             {
-                Key = k;
-                TimeCreation = t;
+                Key = key;
+                TimeCreation = timeCreation;
             }
             public DateTime TimeCreation { get; set; }
             public string Key { get; set; }
@@ -163,8 +163,8 @@ namespace _Update
                 string autoUpdateVesion = GetLatesUpdateFileVersion();
                 if (currentVersion != null && new Version(currentVersion) >= new Version(LastVersion))
                 {
-                    bool YesDown1 = System.Windows.Forms.DialogResult.Yes == MessageBox.Show(" نرم‌افزار قبلا به روزرسانی شده. آیا مایل به‌روزرسانی مجدد آن هستید؟", "", MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1, MessageBoxOptions.RightAlign);
-                    if (!YesDown1)
+                    bool YesUpdateAgain = System.Windows.Forms.DialogResult.Yes == MessageBox.Show(" نرم‌افزار قبلا به روزرسانی شده. آیا مایل به‌روزرسانی مجدد آن هستید؟", "", MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1, MessageBoxOptions.RightAlign);
+                    if (!YesUpdateAgain)
                     {
                         Application.Exit();
                         return;

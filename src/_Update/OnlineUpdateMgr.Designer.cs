@@ -48,7 +48,7 @@ namespace _Update
             this.Controls.Add(this.button1);
             this.Name = "OnlineUpdateMgr";
             this.Text = "مديريت به روزرساني آنلاين";
-            this.Load += new System.EventHandler(this.Form6_Load);
+            this.Load += new System.EventHandler(this.OnlineUpdateMgr_Load);
             this.ResumeLayout(false);
         }
 

@@ -49,7 +49,7 @@ namespace _Update
             new OnlineUpdate().ShowDialog();
         }
 
-        private void Form6_Load(object sender, EventArgs e)
+        private void OnlineUpdateMgr_Load(object sender, EventArgs e)
         {
 
         }
