@@ -216,7 +216,6 @@ namespace Lib
         {
             get
             {
-                Info.Programs cp = Info.CurrentProgram;
                 return "فروش و پشتیبانی: 09000000000-09000000001";
             }
         }
@@ -333,7 +332,7 @@ namespace Lib
         {
             get
             {
-                return Info.CurrentProgram == Info.Programs.Accounting || Info.CurrentProgram == Info.Programs.AccountingPro || Info.CurrentProgram == Info.Programs.AccountingPro || Info.CurrentProgram == Info.Programs.AccountingGold || Info.CurrentProgram == Info.Programs.AccountingGoldEN || Info.CurrentProgram == Info.Programs.AccountingEN;
+                return Info.CurrentProgram == Info.Programs.Accounting || Info.CurrentProgram == Info.Programs.AccountingPro || Info.CurrentProgram == Info.Programs.AccountingGold || Info.CurrentProgram == Info.Programs.AccountingGoldEN || Info.CurrentProgram == Info.Programs.AccountingEN;
             }
         }
         public static string ExecFileName;

@@ -16,7 +16,6 @@ namespace Lib
         {
             using (Ionic.Zip.ZipFile zip = new Ionic.Zip.ZipFile())
             {
-                FileInfo fi = new FileInfo(FilePath);
                 zip.AddFile(FilePath, "");
                 if (ReplaceTheFile || !File.Exists(FilePath + ".zip"))
                     zip.Save(FilePath + ".zip");

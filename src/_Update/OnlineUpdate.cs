@@ -58,7 +58,7 @@ namespace _Update
         private string GetLocalVersion()
         {
             string exePath = Application.StartupPath + @"\" + Lib.Info.ProductName + ".exe";
-            if(!File.Exists(exePath)) exePath = Application.StartupPath + @"\Start.exe";
+            if(!File.Exists(exePath)) exePath = Application.StartupPath + @"\" + MainExeFile;
             if (File.Exists(exePath))
             {
                 return FileVersionInfo.GetVersionInfo(exePath).FileVersion;
@@ -199,8 +199,7 @@ namespace _Update
                     download(UpdateAddress + "Files/Files.zip", AutoUpdatePath + @"\Files", "Files.zip");
                 if (YesDown)
                 {
-                    string SouFile = FilesUri + AutoUpdateZip; ;
-                    DownloadAsync(SouFile, AutoUpdatePath, AutoUpdateZip);
+                    DownloadAsync(FilesUri + AutoUpdateZip, AutoUpdatePath, AutoUpdateZip);
                 }
                 else RunAuoUpdate();
             }
@@ -293,14 +292,8 @@ MessageBox.Show("نسخه جدید  (" + latestVersion + ") نرم افزار " 
                 return false;
 
             IsDownloding = true;
-            WebClient request;
             if (!Directory.Exists(DesDirectoryPath))
                     Directory.CreateDirectory(DesDirectoryPath);
-            {
-                request = new WebClient();
-                request.DownloadProgressChanged += client_DownloadProgressChanged;
-                request.DownloadFileCompleted += client_DownloadFileCompleted;
-            }            
             thread = new Thread(new ThreadStart(
                 () =>
                 {
@@ -311,9 +304,6 @@ MessageBox.Show("نسخه جدید  (" + latestVersion + ") نرم افزار " 
 
                     try
                     {
-                            using (request)
-                            {
-                            }
                     wc.DownloadFileAsync(new Uri(SouFileUri), DesDirectoryPath + @"\" + DesFileName);
                     }
                     catch (Exception)
@@ -327,8 +317,8 @@ MessageBox.Show("نسخه جدید  (" + latestVersion + ") نرم افزار " 
         }
         void client_DownloadProgressChanged(object sender, DownloadProgressChangedEventArgs e)
         {
-            double bytesIn = double.Parse(e.BytesReceived.ToString());
-            double totalBytes = double.Parse(e.TotalBytesToReceive.ToString());
+            double bytesIn = e.BytesReceived;
+            double totalBytes = e.TotalBytesToReceive;
             if (totalBytes == -1)
                 return;
             double percentage = bytesIn / totalBytes * 100;
@@ -336,7 +326,7 @@ MessageBox.Show("نسخه جدید  (" + latestVersion + ") نرم افزار " 
                     () =>
                     {
                         label1.Text = "Downloaded " + e.BytesReceived + " of " + e.TotalBytesToReceive;
-                        progressBar1.Value = int.Parse(Math.Truncate(percentage).ToString());
+                        progressBar1.Value = (int)percentage;
                     }
                 ));                
         }
@@ -383,7 +373,6 @@ MessageBox.Show("نسخه جدید  (" + latestVersion + ") نرم افزار " 
 
         private void bg_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            string dir = Environment.CurrentDirectory;
             if (progressBar1.Value > 0)
                 Invoke(new MethodInvoker(
                         () =>
@@ -398,11 +387,10 @@ MessageBox.Show("نسخه جدید  (" + latestVersion + ") نرم افزار " 
         {
             try
             {
-                string SouFilePath = SouFileUri;
                 bool HasUserAndPws = SouFileUri.ToLower().Contains("vendor-updates.example");
                 NetworkCredential NC = new NetworkCredential(HasUserAndPws?FtpUserName: FtpChqUserName, HasUserAndPws?FtpPwd: FtpChqPwd, HasUserAndPws?FtpDomain: FtpChqDomain);
 
-                WebRequest sizerequest = WebRequest.Create(SouFilePath);
+                WebRequest sizerequest = WebRequest.Create(SouFileUri);
                 sizerequest.Credentials = NC;
                 sizerequest.Method = "SIZE";
                 int size;
@@ -411,7 +399,7 @@ MessageBox.Show("نسخه جدید  (" + latestVersion + ") نرم افزار " 
                 progressBar1.Invoke(new MethodInvoker(
                     () => progressBar1.Maximum = size));
 
-                WebRequest downloadrequest = WebRequest.Create(SouFilePath);
+                WebRequest downloadrequest = WebRequest.Create(SouFileUri);
                 downloadrequest.Credentials = NC;
                 downloadrequest.Method = "RETR";
                 using (Stream input = downloadrequest.GetResponse().GetResponseStream())
@@ -441,7 +429,6 @@ MessageBox.Show("نسخه جدید  (" + latestVersion + ") نرم افزار " 
         }
         protected override void OnClosing(CancelEventArgs e)
         {
-            string Dir = Environment.CurrentDirectory + @"\AutoUpdate";
             if (IsDownloding)
                 if (System.Windows.Forms.DialogResult.Yes == MessageBox.Show("آیا مایل به توقف دریافت فایل به روزرسانی دارید؟", "سوال", MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2, MessageBoxOptions.RightAlign))
                 {

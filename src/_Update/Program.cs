@@ -16,7 +16,7 @@ namespace _Update
         {
             if(args.Length != 0)
             {
-                Lib.Info.CurrentProgram = (Lib.Info.Programs)Enum.Parse(typeof(Lib.Info.Programs), args[0].ToString());
+                Lib.Info.CurrentProgram = (Lib.Info.Programs)Enum.Parse(typeof(Lib.Info.Programs), args[0]);
             }
             else
             {
