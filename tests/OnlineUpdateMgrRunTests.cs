@@ -48,7 +48,7 @@ namespace Tests
                 }
                 finally
                 {
-                    mgr.Kill();
+                    ProgramRun.Stop(mgr);
                 }
             }
 

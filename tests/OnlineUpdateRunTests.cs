@@ -45,13 +45,6 @@ namespace Tests
             return server;
         }
 
-        static void Stop(Process process)
-        {
-            if (!process.HasExited)
-                process.Kill();
-            process.WaitForExit();
-        }
-
         /// <summary>
         /// Serves product's update, runs _Update.exe with the arguments (doing answer while it runs)
         /// until it ends by itself, and gives the folder of the program.
@@ -73,7 +66,7 @@ namespace Tests
                 }
                 finally
                 {
-                    Stop(server);
+                    ProgramRun.Stop(server);
                 }
             }
             Assert.Equal(File.ReadAllBytes(Path.Combine(served, updateName + ".zip")), File.ReadAllBytes(Path.Combine(program, "AutoUpdate", updateName + ".zip")));
@@ -131,7 +124,7 @@ namespace Tests
                 }
                 finally
                 {
-                    Stop(update);
+                    ProgramRun.Stop(update);
                 }
             }
         }
@@ -149,7 +142,7 @@ namespace Tests
                 try
                 {
                     ProgramRun.WaitFor(() => File.Exists(partial) && new FileInfo(partial).Length > 0, "the download");
-                    Stop(server);
+                    ProgramRun.Stop(server);
                     ProgramRun.Press("--name '^OK$'", "Return");
                     System.Threading.Thread.Sleep(2000);
                     Assert.True(new FileInfo(partial).Length < 100000000, "the download did not break off");
@@ -157,8 +150,8 @@ namespace Tests
                 }
                 finally
                 {
-                    Stop(update);
-                    Stop(server);
+                    ProgramRun.Stop(update);
+                    ProgramRun.Stop(server);
                 }
             }
         }

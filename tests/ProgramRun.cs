@@ -37,6 +37,13 @@ namespace Tests
             return Process.Start(info);
         }
 
+        public static void Stop(Process process)
+        {
+            if (!process.HasExited)
+                process.Kill();
+            process.WaitForExit();
+        }
+
         /// <summary>Runs a tool to its end and gives what it printed.</summary>
         public static string Tool(string file, string arguments)
         {
